@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections;
+using cyrivik;
 
 /// <summary>
 /// Mask instructions to apply together with one timed instruction, in the order they were queued.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Text;
+using cyrivik;
 
 /// <summary>
 /// Maps a subsequence name to its begin/end times.

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
+using cyrivik;
 
 /// <summary>
 /// Entry point: parses options, loads the three files, applies latencies, sorts, and draws a PNG.

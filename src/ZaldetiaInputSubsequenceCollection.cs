@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Text;
+using cyrivik;
 
 /// <summary>
 /// Input subsequences, each described by a whitespace-separated bit pattern.

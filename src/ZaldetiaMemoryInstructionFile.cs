@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
+using cyrivik;
 
 /// <summary>
 /// Parses a text file of timed display-memory instructions into an ordered

@@ -1,6 +1,7 @@
 using System;
 using System.Text.RegularExpressions;
 using System.IO;
+using cyrivik;
 
 /// <summary>
 /// Holds the parsed reset instructions of one reset file, built in full by the constructor.

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Text;
 using System.Collections;
+using cyrivik;
 
 /// <summary>
 /// Draws one PNG timing chart. Rows of 25 pixels per reset group come first, then one 25-pixel row
