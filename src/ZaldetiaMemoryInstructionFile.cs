@@ -55,7 +55,7 @@ public class ZaldetiaMemoryInstructionFile
 			"|^[ \\t]*(?<LoadType>nop)[ \\t]+(?<Time>[+-]?(\\d+\\.\\d*|\\.\\d+|\\d+))[ \\t]*(;((?<Comment>.*)\\n))?" +
 			"|^[ \\t]*(?<LoadType>smsk)[ \\t]+(?<Value>\\d+)[ \\t]*(;((?<Comment>.*)\\n))?" +
 			"|^[ \\t]*(?<LoadType>tmsk)[ \\t]+(?<Value>\\d+)[ \\t]*(;((?<Comment>.*)\\n))?" +
-			"||^(?<LoadType>.+)\\n", RegexOptions.Multiline);
+			"|^(?<LoadType>.+)\\n", RegexOptions.Multiline);
 		
 		MatchCollection mc = memInstPattern.Matches(this.mMemoryInstructionText);
 		Match m;
