@@ -768,9 +768,8 @@ public class ZaldetiaSequenceDrawing
 
                 // Draw Rect from absTime to lastTime
                 int x = (int)((double)mBitmap.Width / mFramePeriod * (lastColorTime - mOffset));
-                // Uses mFramePeriod minus the absolute time, which lines up with the right edge
-                // only when start is 0.
-                int w = (int)((double)mBitmap.Width / mFramePeriod * (mFramePeriod - lastColorTime));
+                // The span runs to the window's end.
+                int w = (int)((double)mBitmap.Width / mFramePeriod * (finish - lastColorTime));
                 int y = 0;
 
                 DrawRectangle(
