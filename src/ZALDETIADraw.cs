@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using cyrivik;
 
@@ -34,9 +35,10 @@ class ZALDETIADraw
 
 		String RST_MEM_FILENAME = "";
 
-		double cmdline_start = -1;
+		double cmdline_start = 0;
 		double cmdline_end = -1;
 		Boolean timeSpecified = false;
+		Boolean endSpecified = false;
 		double resolution = 4;
 		Boolean bandw = false;
 
@@ -69,18 +71,27 @@ class ZALDETIADraw
 			else if((arg.Length >= "-s:".Length) && (arg.Substring(0,"-s:".Length) == "-s:"))
 			{
 				timeSpecified = true;
-				// A non-numeric start value throws here; only -e gets a friendly error.
-				cmdline_start = double.Parse(arg.Substring("-s:".Length));
+				String begin = arg.Substring("-s:".Length);
+				if(doubleRegex.IsMatch(begin))
+				{
+					cmdline_start = double.Parse(doubleRegex.Match(begin).Value, CultureInfo.InvariantCulture);
+				}
+				else
+				{
+					System.Console.WriteLine("ERROR: Could not deduce start time from argument.");
+					return 1;
+				}
 			}
 			else if((arg.Length >= "-e:".Length) && (arg.Substring(0,"-e:".Length) == "-e:"))
 			{
 				timeSpecified = true;
+				endSpecified = true;
 				String end = arg.Substring("-e:".Length);
 				if(doubleRegex.IsMatch(end))
 				{
 					// Only the first number in the text is used: "-e:50us" gives 50.
 					end = doubleRegex.Match(end).Value;
-					cmdline_end = double.Parse(end);
+					cmdline_end = double.Parse(end, CultureInfo.InvariantCulture);
 				}
 				else
 				{
@@ -91,7 +102,7 @@ class ZALDETIADraw
 			}
 			else if((arg.Length >= "-res:".Length) && (arg.Substring(0,"-res:".Length) == "-res:"))
 			{
-				resolution = double.Parse(arg.Substring("-res:".Length));
+				resolution = double.Parse(arg.Substring("-res:".Length), CultureInfo.InvariantCulture);
 			}
             else if((arg.Length >= "-memrst:".Length) && (arg.Substring(0,"-memrst:".Length) == "-memrst:"))
 			{
@@ -113,10 +124,11 @@ class ZALDETIADraw
 			resolution = 4;
 		}
 
-		// When only one of -s/-e is given, the other stays at -1 and the check fails.
+		// Without -e, the end is worked out below as one frame after the start, which is 0
+		// without -s.
 		if(timeSpecified)
 		{
-			if((cmdline_end <= cmdline_start) || (cmdline_start < 0) || (cmdline_end < 0))
+			if((endSpecified && (cmdline_end <= cmdline_start)) || (cmdline_start < 0) || (endSpecified && (cmdline_end < 0)))
 			{
 				System.Console.WriteLine("ERROR: Invalid start to finish.");
 				return 1;
@@ -223,7 +235,7 @@ class ZALDETIADraw
 		instructions.Sort();
 
 
-		if(!timeSpecified)
+		if(!endSpecified)
 		{
 			if(!inputFile.Parameters.ContainsKey("FRAME_RATE"))
 			{
@@ -236,14 +248,12 @@ class ZALDETIADraw
 
 			if(!inputFile.Parameters.ContainsKey("FRAME_RATE"))
 			{
-				cmdline_start = 0;
 				// Example: SEQ_RATE 1200 with SEQ_REPEAT 20 gives 60 Hz, so the window ends at
 				// 16666.7 us.
 				cmdline_end = (1.0e6/(inputFile.Parameters["SEQ_RATE"]/inputFile.Parameters["SEQ_REPEAT"]))+ cmdline_start;
 			}
 			else
 			{
-				cmdline_start = 0;
 				// FRAME_RATE takes precedence when both are set: 60 gives an end of 16666.7 us.
 				cmdline_end = (1.0e6/(inputFile.Parameters["FRAME_RATE"]))+ cmdline_start;
 			}

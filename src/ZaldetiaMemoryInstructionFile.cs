@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using cyrivik;
 
@@ -62,9 +63,9 @@ public class ZaldetiaMemoryInstructionFile
 		string loadType;
 		double memInstTime, memInstTimeAccuml = 0, blkDly;
 		int bitplane, group, dir;
-		// The last smsk value, kept so a tmsk can be combined with it and later reverted to it. -1
-		// means no smsk has been seen.
-		int SMCurrentVal=-1;
+		// The last smsk value, kept so a tmsk can be combined with it and later reverted to it. It
+		// is 0 until an smsk is seen.
+		int SMCurrentVal=0;
 		// Above zero only while a tmsk is in effect. It is reset after the next timed instruction
 		// has taken the tmsk.
 		int TMCurrentVal=-1;
@@ -79,7 +80,7 @@ public class ZaldetiaMemoryInstructionFile
 			// We have to figure out the type of memory instruction we got matched to:
 			if (loadType == "clr")
 			{
-				memInstTime = double.Parse(m.Groups["Time"].Value);
+				memInstTime = double.Parse(m.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
 				// A non-negative time is absolute and must not go back before the last accumulated
 				// time. If it does, parsing stops and only the instructions already added are
@@ -105,7 +106,7 @@ public class ZaldetiaMemoryInstructionFile
 			}
 			else if (loadType == "set")
 			{
-				memInstTime = double.Parse(m.Groups["Time"].Value);
+				memInstTime = double.Parse(m.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
 				if ((memInstTime >= 0) && (memInstTime < memInstTimeAccuml))
 				{
@@ -125,7 +126,7 @@ public class ZaldetiaMemoryInstructionFile
 			}
 			else if (loadType == "tog")
 			{
-				memInstTime = double.Parse(m.Groups["Time"].Value);
+				memInstTime = double.Parse(m.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
 				if ((memInstTime >= 0) && (memInstTime < memInstTimeAccuml))
 				{
@@ -145,7 +146,7 @@ public class ZaldetiaMemoryInstructionFile
 			}
 			else if (loadType == "ldb")
 			{
-				memInstTime = double.Parse(m.Groups["Time"].Value);
+				memInstTime = double.Parse(m.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
 				if ((memInstTime >= 0) && (memInstTime < memInstTimeAccuml))
 				{
@@ -167,7 +168,7 @@ public class ZaldetiaMemoryInstructionFile
 			}
 			else if (loadType == "ld")
 			{
-				memInstTime = double.Parse(m.Groups["Time"].Value);
+				memInstTime = double.Parse(m.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
 				if ((memInstTime >= 0) && (memInstTime < memInstTimeAccuml))
 				{
@@ -188,7 +189,7 @@ public class ZaldetiaMemoryInstructionFile
 			}
 			else if (loadType == "xld")
 			{
-				memInstTime = double.Parse(m.Groups["Time"].Value);
+				memInstTime = double.Parse(m.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
 				if ((memInstTime >= 0) && (memInstTime < memInstTimeAccuml))
 				{
@@ -202,7 +203,7 @@ public class ZaldetiaMemoryInstructionFile
 						memInstTime = memInstTimeAccuml + memInstTime * -1D;
 					}
 					bitplane = int.Parse(m.Groups["Bitplane"].Value);
-					blkDly = double.Parse(m.Groups["BlkDly"].Value);
+					blkDly = double.Parse(m.Groups["BlkDly"].Value, CultureInfo.InvariantCulture);
 					dir = int.Parse(m.Groups["Dir"].Value);
 					this.mMemoryInstructions.Add(new ZaldetiaExpandedLoadMemoryInstruction(memInstTime, bitplane, blkDly, dir, "", auxPendingInstructions));
 					memInstTimeAccuml = memInstTime;
@@ -211,7 +212,7 @@ public class ZaldetiaMemoryInstructionFile
 			}
 			else if (loadType == "pldb")
 			{
-				memInstTime = double.Parse(m.Groups["Time"].Value);
+				memInstTime = double.Parse(m.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
 				if ((memInstTime >= 0) && (memInstTime < memInstTimeAccuml))
 				{
@@ -233,7 +234,7 @@ public class ZaldetiaMemoryInstructionFile
 			}
 			else if (loadType == "pld")
 			{
-				memInstTime = double.Parse(m.Groups["Time"].Value);
+				memInstTime = double.Parse(m.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
 				if ((memInstTime >= 0) && (memInstTime < memInstTimeAccuml))
 				{
@@ -254,7 +255,7 @@ public class ZaldetiaMemoryInstructionFile
 			}
 			else if (loadType == "ldbc")
 			{
-				memInstTime = double.Parse(m.Groups["Time"].Value);
+				memInstTime = double.Parse(m.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
 				if ((memInstTime >= 0) && (memInstTime < memInstTimeAccuml))
 				{
@@ -276,7 +277,7 @@ public class ZaldetiaMemoryInstructionFile
 			}
 			else if (loadType == "clrb")
 			{
-				memInstTime = double.Parse(m.Groups["Time"].Value);
+				memInstTime = double.Parse(m.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
 				if ((memInstTime >= 0) && (memInstTime < memInstTimeAccuml))
 				{
@@ -297,7 +298,7 @@ public class ZaldetiaMemoryInstructionFile
 			}
 			else if (loadType == "setb")
 			{
-				memInstTime = double.Parse(m.Groups["Time"].Value);
+				memInstTime = double.Parse(m.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
 				if ((memInstTime >= 0) && (memInstTime < memInstTimeAccuml))
 				{
@@ -318,7 +319,7 @@ public class ZaldetiaMemoryInstructionFile
 			}
 			else if (loadType == "togb")
 			{
-				memInstTime = double.Parse(m.Groups["Time"].Value);
+				memInstTime = double.Parse(m.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
 				if ((memInstTime >= 0) && (memInstTime < memInstTimeAccuml))
 				{
@@ -339,7 +340,7 @@ public class ZaldetiaMemoryInstructionFile
 			}
 			else if (loadType == "nop")
 			{
-				memInstTime = double.Parse(m.Groups["Time"].Value);
+				memInstTime = double.Parse(m.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
 				if ((memInstTime >= 0) && (memInstTime < memInstTimeAccuml))
 				{
@@ -362,7 +363,7 @@ public class ZaldetiaMemoryInstructionFile
 			}
 			else if (loadType == "psyn")
 			{
-				memInstTime = double.Parse(m.Groups["Time"].Value);
+				memInstTime = double.Parse(m.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
 				if ((memInstTime >= 0) && (memInstTime < memInstTimeAccuml))
 				{
@@ -382,7 +383,7 @@ public class ZaldetiaMemoryInstructionFile
 			}
 			else if (loadType == "fsyn")
 			{
-				memInstTime = double.Parse(m.Groups["Time"].Value);
+				memInstTime = double.Parse(m.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
 				if ((memInstTime >= 0) && (memInstTime < memInstTimeAccuml))
 				{

@@ -1,6 +1,7 @@
 using System;
 using System.Text.RegularExpressions;
 using System.IO;
+using System.Globalization;
 using cyrivik;
 
 /// <summary>
@@ -87,8 +88,8 @@ public class ZaldetiaResetInstructionFile
 		int group;
 		
 		endTime = 0;
-		// A value of -1 means no mask has been seen yet.
-		int tmp_smsk = -1;
+		// The smsk value is 0 until an smsk is seen; a tmsk of -1 means none is pending.
+		int tmp_smsk = 0;
 		int tmp_tmsk = -1;
 		// Mask instructions gather here and are handed to the next timed instruction, which takes
 		// ownership.
@@ -106,7 +107,7 @@ public class ZaldetiaResetInstructionFile
 				//This is a rst command.
 
 				//Get the start time for the instruction
-				time = double.Parse(ResetMatch.Groups["Time"].Value);
+				time = double.Parse(ResetMatch.Groups["Time"].Value, CultureInfo.InvariantCulture);
 				
                                 // A positive time earlier than the previous instruction stops
                                 // parsing; everything already added is kept.
@@ -126,7 +127,7 @@ public class ZaldetiaResetInstructionFile
 				//This is a fsyn command.
 
 				//Get the start time for the instruction
-				time = double.Parse(ResetMatch.Groups["Time"].Value);
+				time = double.Parse(ResetMatch.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
                                 if((time >= 0) && (time < endTime)) return;                     
 				if(time < 0) time = endTime + (time*-1.0);                
@@ -141,7 +142,7 @@ public class ZaldetiaResetInstructionFile
 				//This is a psyn command.
 
 				//Get the start time for the instruction
-				time = double.Parse(ResetMatch.Groups["Time"].Value);
+				time = double.Parse(ResetMatch.Groups["Time"].Value, CultureInfo.InvariantCulture);
 				
                                 if((time >= 0) && (time < endTime)) return;                                
 				if(time < 0) time = endTime + (time*-1.0);
@@ -157,7 +158,7 @@ public class ZaldetiaResetInstructionFile
 				//This is a jmpv command.
 
 				//Get the start time for the instruction
-				time = double.Parse(ResetMatch.Groups["Time"].Value);
+				time = double.Parse(ResetMatch.Groups["Time"].Value, CultureInfo.InvariantCulture);
 				
                                 if((time >= 0) && (time < endTime)) return;                                
 				if(time < 0) time = endTime + (time*-1.0);
@@ -173,7 +174,7 @@ public class ZaldetiaResetInstructionFile
 				//This is a rstb command.
 
 				//Get the start time for the instruction
-				time = double.Parse(ResetMatch.Groups["Time"].Value);
+				time = double.Parse(ResetMatch.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
 				
                                 if((time >= 0) && (time < endTime)) return;
@@ -195,12 +196,12 @@ public class ZaldetiaResetInstructionFile
 				//This is a xrst command.
 
 				//Get the start time for the instruction
-				time = double.Parse(ResetMatch.Groups["Time"].Value);
+				time = double.Parse(ResetMatch.Groups["Time"].Value, CultureInfo.InvariantCulture);
                                 
                                 if((time >= 0) && (time < endTime)) return;                    
 				if(time < 0) time = endTime + (time*-1.0);
 
-                                double BlkDly = double.Parse(ResetMatch.Groups["BlkDly"].Value);
+                                double BlkDly = double.Parse(ResetMatch.Groups["BlkDly"].Value, CultureInfo.InvariantCulture);
                                 int dir = Int32.Parse(ResetMatch.Groups["Dir"].Value);
 
 				String comment = ResetMatch.Groups["Comment"].Value;
@@ -217,7 +218,7 @@ public class ZaldetiaResetInstructionFile
 				//This is a rht command.
 			
 				//Get the start time for the instruction
-				time = double.Parse(ResetMatch.Groups["Time"].Value);
+				time = double.Parse(ResetMatch.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
 				
                                 if((time >= 0) && (time < endTime)) return;                                
@@ -236,7 +237,7 @@ public class ZaldetiaResetInstructionFile
 				//This is a rxt command.
 
 				//Get the start time for the instruction
-				time = double.Parse(ResetMatch.Groups["Time"].Value);               
+				time = double.Parse(ResetMatch.Groups["Time"].Value, CultureInfo.InvariantCulture);               
 				
                                 if((time >= 0) && (time < endTime)) return;
 
@@ -252,7 +253,7 @@ public class ZaldetiaResetInstructionFile
 			}
 			else if(resetType == "nop")
 			{
-				time = double.Parse(ResetMatch.Groups["Time"].Value);                
+				time = double.Parse(ResetMatch.Groups["Time"].Value, CultureInfo.InvariantCulture);                
 				
                                 if((time >= 0) && (time < endTime)) return;
 

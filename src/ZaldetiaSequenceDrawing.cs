@@ -31,8 +31,7 @@ public class ZaldetiaSequenceDrawing
     private static bool mGlobalClearWidthWarning = false;
     private static bool mGlobalClearPlusResetWidthWarning = false;
     /// <summary>
-    /// Static, and Draw switches it to black in reverse mode without switching it back. Every later
-    /// image in the same process then uses black text.
+    /// Static. Draw sets it for each image: black in reverse mode, else white.
     /// </summary>
     private static SolidBrush textBrush = new SolidBrush(Color.White);
 
@@ -50,6 +49,7 @@ public class ZaldetiaSequenceDrawing
     {
         SolidBrush brush = new SolidBrush(color);
         mGraphics.FillRectangle(brush, col, row, width, height);
+        brush.Dispose();
     }
 
     private void DrawLine(int x1, int y1, int x2, int y2)
@@ -71,7 +71,7 @@ public class ZaldetiaSequenceDrawing
         // 25 px per group), multiplier 2 and group 2, the bar is drawn at y = 50 with h = 50.
         int y = mHeight / mNumGroups * (group - 1) * multiplier;
         int h = mHeight / mNumGroups * multiplier;
-        if (w < 1 && w > 0)
+        if (w < 1 && duration > 0)
         {
             if (!mGroupResetWidthWarning)
             {
@@ -82,11 +82,11 @@ public class ZaldetiaSequenceDrawing
             w = 1;
         }
 
-        // FillRectangle with zero width paints nothing, so a reset narrower than one pixel leaves
-        // only its time label.
+        // A zero duration (RESET_SEQUENCE_TIME missing or not valid) keeps w at 0, so nothing is
+        // painted.
         this.DrawRectangle(y, x, w, h, Color.FromArgb(255, 128, 0));  // The normal 255,128,0 for GroupReset
-        // The label is skipped when the bar truncated to zero width, which avoids stacking labels
-        // on invisible resets.
+        // The label is skipped when the bar has zero width, which avoids stacking labels on
+        // invisible resets.
         if (w != 0)
         {
             Font font = new Font("Arial", 7.0f);
@@ -121,10 +121,6 @@ public class ZaldetiaSequenceDrawing
         mGraphics.DrawString((start + mOffset).ToString(".00"), font, textBrush, x, y + font.Height);
     }
 
-    /// <summary>
-    /// The rectangle is drawn before the one-pixel minimum is applied, so that minimum does not
-    /// widen this bar. Only the warning and the label depend on it.
-    /// </summary>
     private void DrawGroupLoad(
         double start, double duration, int group, string description)
     {
@@ -132,8 +128,6 @@ public class ZaldetiaSequenceDrawing
         int w = (int)((double)mBitmap.Width / mFramePeriod * duration);
         int y = mHeight / mNumGroups * (group - 1);
         int h = mHeight / mNumGroups;
-
-        this.DrawRectangle(y, x, w, h, Color.FromArgb(255, Color.SeaGreen));
 
         if (w < 1)
         {
@@ -145,6 +139,8 @@ public class ZaldetiaSequenceDrawing
             }
             w = 1;
         }
+
+        this.DrawRectangle(y, x, w, h, Color.FromArgb(255, Color.SeaGreen));
 
         Font font = new Font("Arial", 7.0f);
         mGraphics.DrawString(description, font, textBrush, x, y);
@@ -169,8 +165,6 @@ public class ZaldetiaSequenceDrawing
             int y = mHeight / numGroups * (group - 1);
             int h = mHeight / numGroups;
 
-            this.DrawRectangle(y, x, w, h, Color.FromArgb(255, Color.Lime));
-
             if (w < 1)
             {
                 if (!mGroupLoadWidthWarning)
@@ -181,6 +175,8 @@ public class ZaldetiaSequenceDrawing
                 }
                 w = 1;
             }
+
+            this.DrawRectangle(y, x, w, h, Color.FromArgb(255, Color.Lime));
 
             Font font = new Font("Arial", 7.0f);
             mGraphics.DrawString(description, font, textBrush, x, y);
@@ -477,6 +473,7 @@ public class ZaldetiaSequenceDrawing
                 textBrush = new SolidBrush(Color.Black);
             } else {
                 mGraphics.Clear(Color.Black);
+                textBrush = new SolidBrush(Color.White);
             }
 
             mOffset = start;
@@ -760,11 +757,13 @@ public class ZaldetiaSequenceDrawing
                 }
             }
             // Draw color
-            if (lastColorTime >= 0 && (lastColorTime >= start && lastColorTime <= finish))
+            if (lastColorTime >= 0 && lastColorTime <= finish)
             {
                 if (lastR > 255) lastR = 255;
                 if (lastG > 255) lastG = 255;
                 if (lastB > 255) lastB = 255;
+                // A span lit before the window is clipped to start.
+                if (lastColorTime < start) lastColorTime = start;
 
                 // Draw Rect from absTime to lastTime
                 int x = (int)((double)mBitmap.Width / mFramePeriod * (lastColorTime - mOffset));
@@ -1274,6 +1273,7 @@ public class ZaldetiaSequenceDrawing
 
 
             SavePngImage(filename);
+            mGraphics.Dispose();
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Collections;
@@ -177,9 +178,9 @@ namespace cyrivik
 			}
 
 			// Regex strings for removing comments
-			string stripCommentString = "^[ \\t]*\\.[^!].*$";
+			string stripCommentString = "^[ \\t]*\\.(?!!).*$";
 			string stripInlineCommentString = ";.*$";
-			string stripEmptySpaceString = "^[ \\t]*//[^!].*$";
+			string stripEmptySpaceString = "^[ \\t]*//(?!!).*$";
 
 			// Remove comments
 			Regex r = new Regex(stripCommentString, RegexOptions.Multiline);
@@ -203,7 +204,7 @@ namespace cyrivik
 				string key = defineMatches[i].Groups["Parameter"].Value;
 				// The first definition of a name wins. Later ones only print a warning.
 				if (!this.mParams.ContainsKey(key))
-					this.mParams.Add( key, double.Parse(defineMatches[i].Groups["Value"].Value));
+					this.mParams.Add( key, double.Parse(defineMatches[i].Groups["Value"].Value, CultureInfo.InvariantCulture));
 				else
 					Console.WriteLine( "WARNING: Multiply-defined parameter: "+key);
 			}
@@ -231,8 +232,8 @@ namespace cyrivik
 			this.lampPoints = new ArrayList( lampMatches.Count);
 			for (int i = 0; i < lampMatches.Count; i++)
 			{
-				double time = double.Parse(lampMatches[i].Groups["Time"].Value);
-				double intensity = double.Parse(lampMatches[i].Groups["Intensity"].Value);
+				double time = double.Parse(lampMatches[i].Groups["Time"].Value, CultureInfo.InvariantCulture);
+				double intensity = double.Parse(lampMatches[i].Groups["Intensity"].Value, CultureInfo.InvariantCulture);
 				this.lampPoints.Add( new LampWaveformPoint(time, intensity));
 			}
 
@@ -306,7 +307,7 @@ namespace cyrivik
 			foreach( Match foo in bitweightMatches)
 			{
 				// The indexer overwrites the default weight. A later line for the same key wins.
-				this.mBitWeightDictionary[ foo.Groups["Color"].Value + "-" + foo.Groups["RelBit"].Value] = double.Parse(foo.Groups["Bitw"].Value);
+				this.mBitWeightDictionary[ foo.Groups["Color"].Value + "-" + foo.Groups["RelBit"].Value] = double.Parse(foo.Groups["Bitw"].Value, CultureInfo.InvariantCulture);
 			}
 
 			// Seq captures whitespace-separated tokens, optionally prefixed with G and followed by
@@ -325,7 +326,7 @@ namespace cyrivik
 				// or hang marker. Otherwise it is skipped silently.
 				if (btmc.Count == 1)
 				{
-					beginTime = double.Parse(btmc[0].Groups["Time"].Value);
+					beginTime = double.Parse(btmc[0].Groups["Time"].Value, CultureInfo.InvariantCulture);
 
 					double endTime = 0;
 					Regex endTimeFinder = new Regex(@"(?<EndType>E|T)(?<Time>\d+\.\d+|\.\d+|\d+)|(?<EndType>hang)", 
@@ -337,12 +338,12 @@ namespace cyrivik
 						string endType = etmc[0].Groups["EndType"].Value;
 						if (endType == "E")
 						{
-							endTime = double.Parse(etmc[0].Groups["Time"].Value);
+							endTime = double.Parse(etmc[0].Groups["Time"].Value, CultureInfo.InvariantCulture);
 						}
 						else if ( endType == "T" )
 						{
 							// T is a duration. For example, B100 T50 ends at 150.
-							endTime = double.Parse(etmc[0].Groups["Time"].Value) + beginTime;
+							endTime = double.Parse(etmc[0].Groups["Time"].Value, CultureInfo.InvariantCulture) + beginTime;
 						}
 						else if ( endType == "hang" )
 						{

@@ -15,12 +15,12 @@ namespace cyrivik.Tests
             {
                 string path = run.Write("a.inp",
                     ". define CLEAR_TIME 1\n// define CLEAR_TIME 2\n; define CLEAR_TIME 3\n" +
-                    "define FRAME_RATE 1000 ; frames\ndef FRAME_RATE 50\ndefine GROUP_LOAD_TIME 40\ndef LOAD_MULTIPLIER 4\n" +
+                    "//\ndefine FRAME_RATE 1000 ; frames\ndef FRAME_RATE 50\ndefine GROUP_LOAD_TIME 40.0\n.\ndef LOAD_MULTIPLIER 4\n" +
                     "bitmap red 0 3\nbitm red 1 4\nbitw red 1 2.5\nillumdraw blue 10 300 20\nillumaux blue 2\n" +
                     "lampdraw 300 0.5\nlampdraw 100 1\nlampdraw 200 0\n" +
                     "seq red 0 1 B0 T100\nsequence red 0 G1(x) B100 hang\nseq red 0 B1 B2 E3\nseq red 1 B200 hang");
                 ZaldetiaInputFile inp = null;
-                run.Capture(() => inp = new ZaldetiaInputFile(path, false));
+                run.Capture(() => Run.Comma(() => inp = new ZaldetiaInputFile(path, false)));
 
                 Assert.Contains("WARNING: Multiply-defined parameter: FRAME_RATE", run.Output);
                 Assert.Equal(1000, inp.Parameters["FRAME_RATE"]);
@@ -57,8 +57,8 @@ namespace cyrivik.Tests
             using (Run run = new Run())
             {
                 ZaldetiaMemoryInstructionFile mem = new ZaldetiaMemoryInstructionFile(run.Write("a.mem",
-                    ". comment\nsmsk 1\nclr 0\ntmsk 2\ntog 1500\nnop 1600\nbogus 5\nldb -20,3,2\nset 1000\nclr 9000\n"));
-                run.Capture(() => mem.Parse());
+                    ". comment\nsmsk 1\nclr 0\ntmsk 2\ntog 1500.5\nnop 1600\nbogus 5\nldb -20,3,2\nset 1000\nclr 9000\n"));
+                run.Capture(() => Run.Comma(() => mem.Parse()));
                 ZaldetiaMemoryInstructionCollection list = mem.ZaldetiaMemoryInstructions;
 
                 Assert.Contains("WARNING: Could not parse instruction. Ignoring... (bogus 5)", run.Output);
@@ -73,7 +73,7 @@ namespace cyrivik.Tests
                 Assert.Equal(0, list[2].AuxInstructions.IsBitEnabled(1));
                 Assert.Equal(1, list[2].AuxInstructions.IsBitEnabled(0));
                 // A negative time counts from the last load, clear, set or toggle, not the nop.
-                Assert.Equal(1520, list[3].AbsoluteTime);
+                Assert.Equal(1520.5, list[3].AbsoluteTime);
                 Assert.Equal(-1, list[3].AuxInstructions.IsBitEnabled(0));
             }
         }
@@ -85,9 +85,9 @@ namespace cyrivik.Tests
             {
                 ZaldetiaResetInstructionFile rst = null;
                 string path = run.Write("a.rst",
-                    ". comment\nsmsk 5\nrst 100\nrstb 200,3 ; three\ntmsk 1\nrht -50\nrxtb 300,2\nxrst 400,25,1\n" +
+                    ". comment\nsmsk 5\nrst 100\nrstb 200,3 ; three\ntmsk 1\nrht -50.5\nrxtb 300,2\nxrst 400,25,1\n" +
                     "nop 450\nnop -10\nfsyn 500\npsyn 600\njmpv 700\nbogus 1\nrst 650\nrst 900\n");
-                run.Capture(() => rst = new ZaldetiaResetInstructionFile(path));
+                run.Capture(() => Run.Comma(() => rst = new ZaldetiaResetInstructionFile(path)));
                 ZaldetiaResetInstructionCollection list = rst.ZaldetiaResetInstructions;
 
                 Assert.Contains("WARNING: Could not parse instruction. Ignoring... (bogus 1)", run.Output);
@@ -96,7 +96,7 @@ namespace cyrivik.Tests
                 Assert.Equal(0, list[0].AuxInstructions.IsBitEnabled(1));
                 Assert.Equal(-1, list[1].AuxInstructions.IsBitEnabled(0));
                 // rht: 50 after the rstb, with the tmsk: 5 xor 1.
-                Assert.Equal(250, list[2].AbsoluteTime);
+                Assert.Equal(250.5, list[2].AbsoluteTime);
                 Assert.Equal(0, list[2].AuxInstructions.IsBitEnabled(0));
                 Assert.Equal(1, list[3].AuxInstructions.IsBitEnabled(0));
                 // A nop does not move the base of a relative time.

@@ -77,6 +77,26 @@ namespace cyrivik.Tests
                     Assert.Equal(Color.Lime.ToArgb(), Argb(png, 1000, 20));
                     Assert.Equal(Color.Lime.ToArgb(), Argb(png, 1995, 20));
                 }
+
+                // Lit before the window and still lit at its end: the whole window.
+                Assert.Equal(0, run.Main("-s:1500", "-e:2000", "-res:2", inp));
+                using (Bitmap png = run.Png("late.png"))
+                {
+                    Assert.Equal(Color.Lime.ToArgb(), Argb(png, 2, 20));
+                    Assert.Equal(Color.Lime.ToArgb(), Argb(png, 995, 20));
+                }
+            }
+        }
+
+        [Fact]
+        public void GroupResetNarrowerThanAPixelIsOnePixelWide()
+        {
+            using (Run run = new Run())
+            {
+                string inp = run.Files("narrow", "define FRAME_RATE 1000\ndefine RESET_SEQUENCE_TIME 0.5\n", "", "rstb 100,1\n");
+                Assert.Equal(0, run.Main("-res:1", inp));
+                using (Bitmap png = run.Png("narrow.png"))
+                    Assert.Equal(Color.FromArgb(255, 128, 0).ToArgb(), Argb(png, 100, 2));
             }
         }
 
@@ -85,7 +105,7 @@ namespace cyrivik.Tests
         {
             using (Run run = new Run())
             {
-                string inp = run.Files("w", Frame, "", "");
+                string inp = run.Files("w", Frame, "", "rst 50\n");
                 Assert.Equal(0, run.Main("-s:100", "-e:600", "-res:2", "-revbw", inp));
                 using (Bitmap png = run.Png("w.png"))
                 {
@@ -99,7 +119,21 @@ namespace cyrivik.Tests
                 {
                     Assert.Equal(4000, png.Width);
                     Assert.Equal(Color.Black.ToArgb(), Argb(png, 500, 10));
+                    // The rst label at x = 200 is white again after the -revbw run.
+                    bool white = false;
+                    for (int x = 201; x < 240; x++)
+                        for (int y = 5; y < 25; y++)
+                            white |= png.GetPixel(x, y).GetBrightness() > 0.5f;
+                    Assert.True(white);
                 }
+
+                // Only -s: one frame from it; only -e: from 0. Numbers read the same on a German machine.
+                Assert.Equal(0, run.Main("-s:100", inp));
+                using (Bitmap png = run.Png("w.png"))
+                    Assert.Equal(4000, png.Width);
+                Run.Comma(() => Assert.Equal(0, run.Main("-e:500", "-res:0.5", inp)));
+                using (Bitmap png = run.Png("w.png"))
+                    Assert.Equal(250, png.Width);
 
                 // A resolution of 0 or less warns and draws at 4 px per us.
                 Assert.Equal(0, run.Main("-res:0", "-s:0", "-e:100", inp));

@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 // Main writes to the console and the drawing keeps static state: one test at a time.
@@ -51,6 +53,15 @@ namespace cyrivik.Tests
             Console.SetOut(text);
             try { action(); }
             finally { Console.SetOut(console); Output = text.ToString(); }
+        }
+
+        /// <summary>Runs the action where numbers are written "1,5", as on a German machine.</summary>
+        public static void Comma(Action action)
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try { action(); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
         }
 
         public Bitmap Png(string name)
