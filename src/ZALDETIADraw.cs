@@ -13,10 +13,10 @@ class ZALDETIADraw
 	static int Main(string[] args)
 	{
 		// A separator line of 79 dashes.
-		String disc = "".PadRight(79,'-') + '\n';
-		String title = '\n' + disc + "ZALDETIA Draw (v3.0.1)\n" + disc + '\n';
-        String usage = '\n' + disc + 
-            "ZALDETIA Draw (v3.0.1)\n" + disc +
+		String separator = "".PadRight(79,'-') + '\n';
+		String title = '\n' + separator + "ZALDETIA Draw (v3.0.1)\n" + separator + '\n';
+        String usage = '\n' + separator + 
+            "ZALDETIA Draw (v3.0.1)\n" + separator +
             "Usage: cyrivik.exe [options] <*.inp>\n" +
             "\nOptional Arguments:\n\n" + 
             "-rel2inp  : Indicate that input include paths are relative to the input file's\n          : location. By default, include paths are considered relative to the\n          : executable's location.\n" + 
@@ -180,7 +180,7 @@ class ZALDETIADraw
 		ZaldetiaInputFile inputFile = new ZaldetiaInputFile(path,rel2inp);
 
 		double CLEAR_LATENCY = 0;
-		double LOAD_LATENCY = 0;
+		double MEMORY_LATENCY = 0;
 
 		if(inputFile.Parameters.ContainsKey("CLEAR_LATENCY"))
 		{
@@ -193,7 +193,7 @@ class ZALDETIADraw
 
 		if(inputFile.Parameters.ContainsKey("MEMORY_LATENCY"))
 		{
-			LOAD_LATENCY = inputFile.Parameters["MEMORY_LATENCY"];
+			MEMORY_LATENCY = inputFile.Parameters["MEMORY_LATENCY"];
 		}
 		else
 		{
@@ -210,18 +210,18 @@ class ZALDETIADraw
 				|| (inst is ZaldetiaGroupSetMemoryInstruction))
 			{
 				// Clear and set instructions shift by CLEAR_LATENCY; the loads and toggles listed
-				// below shift by LOAD_LATENCY. Other types stay unshifted.
+				// below shift by MEMORY_LATENCY. Other types stay unshifted.
 				inst.AbsoluteTime += CLEAR_LATENCY;
 			}
 			else if((inst is ZaldetiaGroupLoadMemoryInstruction)
 				|| (inst is ZaldetiaGroupLoadWithEmbeddedClearMemoryInstruction))
 			{
-				inst.AbsoluteTime += LOAD_LATENCY;
+				inst.AbsoluteTime += MEMORY_LATENCY;
 			}
 			else if((inst is ZaldetiaExpandedLoadMemoryInstruction)
 				|| (inst is ZaldetiaFullLoadMemoryInstruction) || (inst is ZaldetiaGlobalTogMemoryInstruction) || (inst is ZaldetiaGroupTogMemoryInstruction))
 			{
-				inst.AbsoluteTime += LOAD_LATENCY;
+				inst.AbsoluteTime += MEMORY_LATENCY;
 			}
 		}
 
@@ -265,9 +265,9 @@ class ZALDETIADraw
 
 
 		// An undefined RESET_SEQUENCE_TIME draws with a width of 0.
-		double clear_seq_width = (inputFile.Parameters.ContainsKey("RESET_SEQUENCE_TIME"))?inputFile.Parameters["RESET_SEQUENCE_TIME"]:0;
+		double reset_seq_width = (inputFile.Parameters.ContainsKey("RESET_SEQUENCE_TIME"))?inputFile.Parameters["RESET_SEQUENCE_TIME"]:0;
 		ZaldetiaSequenceDrawing sequenceDrawing = new ZaldetiaSequenceDrawing();
-		sequenceDrawing.Draw(instructions,inputFile,clear_seq_width,outputFilename,cmdline_start,cmdline_end,resolution,bandw);
+		sequenceDrawing.Draw(instructions,inputFile,reset_seq_width,outputFilename,cmdline_start,cmdline_end,resolution,bandw);
 		
 		return 0;
 	}

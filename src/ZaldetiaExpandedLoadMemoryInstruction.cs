@@ -71,7 +71,7 @@ public class ZaldetiaExpandedLoadMemoryInstruction : ZaldetiaMemoryInstruction
 	}
 
 	/// <summary>
-	/// Main adds LOAD_LATENCY to this type.
+	/// Main adds MEMORY_LATENCY to this type.
 	/// </summary>
 	public ZaldetiaExpandedLoadMemoryInstruction(double absoluteTime, int bitNumber, double blkDly, int dirFlg, String comment, AuxInstructionCollection auxInstructions) : base(absoluteTime,comment, auxInstructions)
 	{

@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Load with an embedded clear, written as "ldbc time,bit,group"; Main adds LOAD_LATENCY to it.
+/// Load with an embedded clear, written as "ldbc time,bit,group"; Main adds MEMORY_LATENCY to it.
 /// </summary>
 public class ZaldetiaGroupLoadWithEmbeddedClearMemoryInstruction : ZaldetiaMemoryInstruction
 {

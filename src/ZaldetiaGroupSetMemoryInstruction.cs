@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Group set, written as "setb"; Main adds CLEAR_LATENCY to it, not LOAD_LATENCY.
+/// Group set, written as "setb"; Main adds CLEAR_LATENCY to it, not MEMORY_LATENCY.
 /// </summary>
 public class ZaldetiaGroupSetMemoryInstruction : ZaldetiaMemoryInstruction
 {

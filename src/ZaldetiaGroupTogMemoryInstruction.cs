@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Group toggle, written as "togb"; Main adds LOAD_LATENCY to it.
+/// Group toggle, written as "togb"; Main adds MEMORY_LATENCY to it.
 /// </summary>
 public class ZaldetiaGroupTogMemoryInstruction : ZaldetiaMemoryInstruction
 {	//****************************************************************

@@ -457,14 +457,14 @@ public class ZaldetiaSequenceDrawing
         // gives 2000 px. When capped at the GDI+ limit, resolution is recomputed so the aux rows,
         // which use resolution directly, stay aligned with the other rows, which use Width /
         // mFramePeriod.
-        int drawRows = (int)(mFramePeriod * resolution);
-        if (drawRows > 65535) {
-            drawRows = (int)Math.Min(65535, mFramePeriod * resolution);
-            resolution = drawRows / mFramePeriod;
+        int drawWidth = (int)(mFramePeriod * resolution);
+        if (drawWidth > 65535) {
+            drawWidth = (int)Math.Min(65535, mFramePeriod * resolution);
+            resolution = drawWidth / mFramePeriod;
         }
         // Height is also capped at 65535. With very many groups or aux bits, the lower rows are
         // then clipped.
-        using (mBitmap = new Bitmap(drawRows, Math.Min(65535, mHeight + drawFont.Height + (25 * (NUM_RSTAUX_BITS+NUM_MEMAUX_BITS))))) 
+        using (mBitmap = new Bitmap(drawWidth, Math.Min(65535, mHeight + drawFont.Height + (25 * (NUM_RSTAUX_BITS+NUM_MEMAUX_BITS))))) 
         {
             mGraphics = Graphics.FromImage(mBitmap);
             // Clear to black for white illumination and white for black illumination

@@ -180,7 +180,7 @@ namespace cyrivik
 			// Regex strings for removing comments
 			string stripCommentString = "^[ \\t]*\\.(?!!).*$";
 			string stripInlineCommentString = ";.*$";
-			string stripEmptySpaceString = "^[ \\t]*//(?!!).*$";
+			string stripSlashCommentString = "^[ \\t]*//(?!!).*$";
 
 			// Remove comments
 			Regex r = new Regex(stripCommentString, RegexOptions.Multiline);
@@ -189,7 +189,7 @@ namespace cyrivik
 			r = new Regex(stripInlineCommentString, RegexOptions.Multiline);
 			// Everything from ";" to the end of the line is dropped.
 			this.mZaldetiaInputText = r.Replace(this.mZaldetiaInputText, "");
-			r = new Regex(stripEmptySpaceString, RegexOptions.Multiline);
+			r = new Regex(stripSlashCommentString, RegexOptions.Multiline);
 			// Lines starting with "//" are removed, except those starting "//!".
 			this.mZaldetiaInputText = r.Replace(this.mZaldetiaInputText, "");
 		}
@@ -287,11 +287,11 @@ namespace cyrivik
 			string bitmapRegexString = @"(bitmap|bitm)[ \t]+(?<Color>[A-Za-z_][A-Za-z0-9_]*)[ \t]+(?<RelBit>\d+)[ \t]+(?<AbsBit>\d+)";
 			Regex bitmapfinder = new Regex(bitmapRegexString, RegexOptions.Multiline);
 			MatchCollection bitmapMatches = bitmapfinder.Matches(this.mZaldetiaInputText);
-			foreach(Match foo in bitmapMatches)
+			foreach(Match m in bitmapMatches)
 			{
 				// Keys have the form "Color-RelBit", such as "red-3", and map to an absolute bit
 				// number.
-				this.mBitmapDictionary.Add( foo.Groups["Color"].Value + "-" + foo.Groups["RelBit"].Value, int.Parse(foo.Groups["AbsBit"].Value));
+				this.mBitmapDictionary.Add( m.Groups["Color"].Value + "-" + m.Groups["RelBit"].Value, int.Parse(m.Groups["AbsBit"].Value));
 			}
 
 			// Every mapped bit gets a default weight of 1.0 before any bitweight lines are
@@ -304,10 +304,10 @@ namespace cyrivik
 			string bitweightRegexString = @"(bitweight|bitw)[ \t]+(?<Color>[A-Za-z_][A-Za-z0-9_]*)[ \t]+(?<RelBit>\d+)[ \t]+(?<Bitw>\+?(\d+\.\d*|\.\d+|\d+))";
 			Regex bitweightfinder = new Regex(bitweightRegexString, RegexOptions.Multiline);
 			MatchCollection bitweightMatches = bitweightfinder.Matches(this.mZaldetiaInputText);
-			foreach( Match foo in bitweightMatches)
+			foreach( Match m in bitweightMatches)
 			{
 				// The indexer overwrites the default weight. A later line for the same key wins.
-				this.mBitWeightDictionary[ foo.Groups["Color"].Value + "-" + foo.Groups["RelBit"].Value] = double.Parse(foo.Groups["Bitw"].Value, CultureInfo.InvariantCulture);
+				this.mBitWeightDictionary[ m.Groups["Color"].Value + "-" + m.Groups["RelBit"].Value] = double.Parse(m.Groups["Bitw"].Value, CultureInfo.InvariantCulture);
 			}
 
 			// Seq captures whitespace-separated tokens, optionally prefixed with G and followed by
