@@ -57,7 +57,7 @@ class ZALDETIADraw
 		// back to the first.
 		for(int i=args.Length-2;i>=0;i--)
 		{
-			String arg = (String)args[i];
+			String arg = args[i];
 			
 			if((arg == help_args[0]) || (arg == help_args[1]) || (arg == help_args[2]))
 			{
@@ -135,7 +135,7 @@ class ZALDETIADraw
 			}
 		}
 
-		path = (String) args[args.Length-1];
+		path = args[args.Length-1];
 		
 		if(Path.GetExtension(path) != ".inp")
 		{

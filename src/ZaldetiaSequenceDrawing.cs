@@ -518,12 +518,10 @@ public class ZaldetiaSequenceDrawing
 
             // The illumination keys are the intersection of IllumAuxs and IllumRgbs. The loop runs
             // over the smaller table and probes the larger one. For each key, states holds -1 when
-            // the colour is off, or otherwise the absolute time it turned on. bits is filled but
-            // never read.
+            // the colour is off, or otherwise the absolute time it turned on.
             ParameterDictionary states = new ParameterDictionary();
             BitmapDictionary rgbs = new BitmapDictionary();
             BitmapDictionary auxs = new BitmapDictionary();
-            BitmapDictionary bits = new BitmapDictionary();
             if (inputFile.IllumAuxs.Count <= inputFile.IllumRgbs.Count)
             {
                 foreach (DictionaryEntry bitmap in inputFile.IllumAuxs)
@@ -534,7 +532,6 @@ public class ZaldetiaSequenceDrawing
                         rgbs.Add((string)bitmap.Key, inputFile.IllumRgbs[(string)bitmap.Key]);
                         // auxs maps each illumination name to the reset aux bit that switches it.
                         auxs.Add((string)bitmap.Key, inputFile.IllumAuxs[(string)bitmap.Key]);
-                        bits.Add((string)bitmap.Key, -1);
                     }
                 }
             }
@@ -547,7 +544,6 @@ public class ZaldetiaSequenceDrawing
                         states.Add((string)bitmap.Key, -1);
                         rgbs.Add((string)bitmap.Key, inputFile.IllumRgbs[(string)bitmap.Key]);
                         auxs.Add((string)bitmap.Key, inputFile.IllumAuxs[(string)bitmap.Key]);
-                        bits.Add((string)bitmap.Key, -1);
                     }
                 }
             }
@@ -597,7 +593,6 @@ public class ZaldetiaSequenceDrawing
             for (int i = 0; i < instructions.Count; i++)
             {
                 ZaldetiaInstruction instr = instructions[i];
-                // [X] reset
                 if (instr is ZaldetiaResetInstruction)
                 {
                     ZaldetiaResetInstruction rInstr = (ZaldetiaResetInstruction)instr;
@@ -750,7 +745,7 @@ public class ZaldetiaSequenceDrawing
                 {
                     lastColorTime = states[(string)de.Key];
 
-                    Color color = Color.FromArgb((int)rgbs[(string)de.Key]);
+                    Color color = Color.FromArgb(rgbs[(string)de.Key]);
                     lastR += color.R;
                     lastG += color.G;
                     lastB += color.B;
@@ -811,7 +806,7 @@ public class ZaldetiaSequenceDrawing
                     // instead.
                     if (desc == "?")
                     {
-                        desc = (int)(instr as ZaldetiaGroupLoadMemoryInstruction).Bit + "";
+                        desc = (instr as ZaldetiaGroupLoadMemoryInstruction).Bit + "";
                     }
 
                     DrawGroupLoad(absTime - mOffset, groupLoadTime, ((ZaldetiaGroupLoadMemoryInstruction)instr).Group, desc);
@@ -822,7 +817,7 @@ public class ZaldetiaSequenceDrawing
                     string desc = inputFile.Bitmaps.ReverseLookup(((ZaldetiaExpandedLoadMemoryInstruction)instr).Bit);
                     if (desc == "?")
                     {
-                        desc = (int)(instr as ZaldetiaExpandedLoadMemoryInstruction).Bit + "";
+                        desc = (instr as ZaldetiaExpandedLoadMemoryInstruction).Bit + "";
                     }
 
                     // An expanded load draws one group load per group. Each starts BlkDly after
@@ -851,7 +846,7 @@ public class ZaldetiaSequenceDrawing
                     string desc = inputFile.Bitmaps.ReverseLookup(((ZaldetiaFullLoadMemoryInstruction)instr).Bit);
                     if (desc == "?")
                     {
-                        desc = (int)(instr as ZaldetiaFullLoadMemoryInstruction).Bit + "";
+                        desc = (instr as ZaldetiaFullLoadMemoryInstruction).Bit + "";
                     }
 
                    // Both full-load kinds use the staircase drawing, so the bar for the last group
@@ -864,7 +859,7 @@ public class ZaldetiaSequenceDrawing
                     string desc = inputFile.Bitmaps.ReverseLookup(((ZaldetiaFullPatternLoadMemoryInstruction)instr).Bit);
                     if (desc == "?")
                     {
-                        desc = (int)(instr as ZaldetiaFullPatternLoadMemoryInstruction).Bit + "";
+                        desc = (instr as ZaldetiaFullPatternLoadMemoryInstruction).Bit + "";
                     }
 
                     DrawFullLoad(absTime - mOffset, groupLoadTime, desc);
@@ -875,7 +870,7 @@ public class ZaldetiaSequenceDrawing
                     string desc = inputFile.Bitmaps.ReverseLookup(((ZaldetiaGroupLoadWithEmbeddedClearMemoryInstruction)instr).Bit);
                     if (desc == "?")
                     {
-                        desc = (int)(instr as ZaldetiaGroupLoadWithEmbeddedClearMemoryInstruction).Bit + "";
+                        desc = (instr as ZaldetiaGroupLoadWithEmbeddedClearMemoryInstruction).Bit + "";
                     }
 
                     DrawGroupLoadWithClear(absTime - mOffset, groupLoadTime,
@@ -1028,7 +1023,7 @@ public class ZaldetiaSequenceDrawing
 
                         // The current reset becomes the start of the next span, with its bit
                         // values.
-                        rstIndex = (int)startReset;
+                        rstIndex = startReset;
                     }
 
                     startReset = (startReset + 1) % instructions.Count;
@@ -1109,7 +1104,7 @@ public class ZaldetiaSequenceDrawing
                             lastValues[t] = instructions[startReset].AuxInstructions.IsBitEnabled(t);
                         }
 
-                        rstIndex = (int)startReset;
+                        rstIndex = startReset;
                     }
 
                     startReset = (startReset + 1) % instructions.Count;
@@ -1183,7 +1178,7 @@ public class ZaldetiaSequenceDrawing
                             lastMemValues[t] = instructions[startReset].AuxInstructions.IsBitEnabled(t);
                         }
 
-                        rstIndex = (int)startReset;
+                        rstIndex = startReset;
                     }
                     startReset = (startReset + 1) % instructions.Count;
                 }
@@ -1260,17 +1255,12 @@ public class ZaldetiaSequenceDrawing
                             lastMemValues[r] = instructions[startIndex].AuxInstructions.IsBitEnabled(r);
                         }
 
-                        rstIndex = (int)startIndex;
+                        rstIndex = startIndex;
                     }
 
                     startIndex = (startIndex + 1) % instructions.Count;
                 }
             }
-
-
-            // END MEMAUX
-
-
 
             SavePngImage(filename);
             mGraphics.Dispose();

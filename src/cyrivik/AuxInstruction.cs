@@ -18,7 +18,7 @@ namespace cyrivik
 		{
 			// True when the given bit of the value is set. For example, a value of 5 gives true
 			// for bits 0 and 2.
-			if (((uint)this.val & ((int)1 << bit)) > 0)
+			if (((uint)this.val & (1 << bit)) > 0)
 				return true;
 			else
 				return false;

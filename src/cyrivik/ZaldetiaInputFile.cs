@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Globalization;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Collections;
 using System.Drawing;
@@ -128,7 +127,6 @@ namespace cyrivik
 			// included files are also expanded.
 			Regex r = new Regex(incFinderRegex, RegexOptions.Multiline);
 			MatchCollection mc = r.Matches(this.mZaldetiaInputText);
-			StringBuilder sb = new StringBuilder();
 
 			while (mc.Count > 0 )
 			{
@@ -163,7 +161,6 @@ namespace cyrivik
 					this.mZaldetiaInputText = firstPart + "\n" + incText + "\n" + secondPart;
 				}
 				mc = r.Matches(this.mZaldetiaInputText);
-				sb.Remove(0,sb.Length);
 			}
 		}
 
